@@ -1,0 +1,4 @@
+public partial class ckeditor_Upload
+{
+    protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+}
