@@ -25,13 +25,13 @@ public partial class ckeditor_Upload : System.Web.UI.Page, IRequiresSessionState
            {
                string[] strArrayName = fileName.Split('.');
                string fileExt = strArrayName[strArrayName.Length - 1].ToString();
-                UploadPath = System.Web.VirtualPathUtility.AppendTrailingSlash(SiteConfig.SiteOption.UploadDir) + FileSavePath(fileExt) + EvreTix.Common.DataSecurity.MakeFileRndName() + "." + fileExt;
+               string strFileName = EvreTix.Common.DataSecurity.MakeFileRndName() + "." + fileExt;
+               strFileName = strFileName.Replace("//", "/").Replace("\\/", "\\").Replace("/", "\\");
+                UploadPath = System.Web.VirtualPathUtility.AppendTrailingSlash(SiteConfig.SiteOption.UploadDir) + FileSavePath(fileExt) + strFileName;
                UploadPath = UploadPath.Replace("//", "/").Replace("\\/", "\\").Replace("/", "\\");
 
                string strSaveFolder = Request.PhysicalApplicationPath + System.Web.VirtualPathUtility.AppendTrailingSlash(SiteConfig.SiteOption.UploadDir) + FileSavePath(fileExt);
                strSaveFolder = strSaveFolder.Replace("//", "/").Replace("\\/", "\\").Replace("/", "\\");
-               string strFileName = EvreTix.Common.DataSecurity.MakeFileRndName() + "." + fileExt;
-               strFileName = strFileName.Replace("//", "/").Replace("\\/", "\\").Replace("/", "\\");
                EvreTix.Common.FileSystemObject.CreateFileFolder(strSaveFolder, System.Web.HttpContext.Current);
                #region 处理图片水印信息
                if (EvreTix.Components.WaterModuleConfig.WaterConfig.IsUsed == true)
@@ -115,7 +115,7 @@ public partial class ckeditor_Upload : System.Web.UI.Page, IRequiresSessionState
         {
             FilePath = "UserUpload/{$FileType}/{$Year}/{$Month}/";
             FilePath = FilePath
-                .Replace("{$FileType}", System.IO.Path.GetExtension(FileExt).ToLower().Replace(".", ""))
+                .Replace("{$FileType}", FileExt.ToLower().Replace(".", ""))
                 .Replace("{$Year}", DateTime.Now.Year.ToString())
                 .Replace("{$Month}", DateTime.Now.Month.ToString()).Replace("\\", "/");
         }
