@@ -13,6 +13,8 @@ public partial class ckeditor_Upload : System.Web.UI.Page, IRequiresSessionState
     protected B_User badmin = new B_User();
     protected B_Admin all = new B_Admin();
     public string UploadPath = "";
+    // Only these types are saved: a server page or script under the web root would run there.
+    private static readonly string[] UploadFileExts = { "jpg", "jpeg", "png", "gif", "bmp", "txt", "pdf", "doc", "docx", "xls", "xlsx", "ppt", "pptx", "zip", "rar", "mp3", "mp4", "swf", "flv" };
     protected void Page_Load(object sender, EventArgs e)
     {
         
@@ -25,6 +27,7 @@ public partial class ckeditor_Upload : System.Web.UI.Page, IRequiresSessionState
            {
                string[] strArrayName = fileName.Split('.');
                string fileExt = strArrayName[strArrayName.Length - 1].ToString();
+               if (Array.IndexOf(UploadFileExts, fileExt.ToLower()) < 0) return;
                string strFileName = EvreTix.Common.DataSecurity.MakeFileRndName() + "." + fileExt;
                strFileName = strFileName.Replace("//", "/").Replace("\\/", "\\").Replace("/", "\\");
                 UploadPath = System.Web.VirtualPathUtility.AppendTrailingSlash(SiteConfig.SiteOption.UploadDir) + FileSavePath(fileExt) + strFileName;
@@ -36,7 +39,7 @@ public partial class ckeditor_Upload : System.Web.UI.Page, IRequiresSessionState
                #region 处理图片水印信息
                if (EvreTix.Components.WaterModuleConfig.WaterConfig.IsUsed == true)
                {
-                   if (fileExt == "jpg" || fileExt == "png")
+                   if (fileExt.ToLower() == "jpg" || fileExt.ToLower() == "png")
                    {
                        string tempPath = "";
                        tempPath = strSaveFolder.Replace("UserUpload", "WaterTemp");

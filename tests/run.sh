@@ -17,15 +17,16 @@ saved() { u=$(upload "$1") && [[ $u =~ ^/UploadFiles/$2[0-9]+\.${1##*.}$ ]] && c
 t "not signed in: sent to Login.aspx, nothing saved" 'curl -si -F upload=@$png $url/Upload.aspx | grep -q "^Location: /Login.aspx" && [ ! -e $site/UploadFiles ]'
 curl -s -c "$tmp/jar" --data-urlencode "__VIEWSTATE=$(field __VIEWSTATE)" --data-urlencode "__EVENTVALIDATION=$(field __EVENTVALIDATION)" \
   -d UserName=editor -d Password=editor-upload -d LoginButton=x $url/Login.aspx > /dev/null
-echo text > "$tmp/note.txt" && cp $png "$tmp/noext"
+echo text > "$tmp/note.txt" && cp $png "$tmp/noext" && cp "$tmp/note.txt" "$tmp/note.aspx" && cp $png "$tmp/UP.PNG"
 month=$(date +%Y/%-m)
 t "PNG sorted by type and date, its URL serves it" 'saved $png UserUpload/png/$month/'
 t "text file sorted by type and date" 'saved $tmp/note.txt UserUpload/txt/$month/'
-t "no extension: no script, nothing saved" '[ -z "$(upload $tmp/noext)" ] && [ ! -e $site/UploadFiles/UserUpload/noext ]'
+t "no extension or a page's: no script, nothing saved" '[ -z "$(upload $tmp/noext)$(upload $tmp/note.aspx)" ] && [ ! -e $site/UploadFiles/UserUpload/noext ] && [ ! -e $site/UploadFiles/UserUpload/aspx ]'
 
 setting Water IsUsed true
 logo=$site$(upload $png)
 t "logo watermark: WaterTemp copy is the upload" 'cmp -s $png ${logo/UserUpload/WaterTemp}'
+t "upper-case PNG watermarked too" 'u=$(upload $tmp/UP.PNG) && [ -f $site$u ] && ! cmp -s $png $site$u'
 setting Water WaterClass 2
 text=$site$(upload $png)
 t "watermarks change the image, each its own way" '! cmp -s $png $logo && ! cmp -s $png $text && ! cmp -s $logo $text'
