@@ -10,15 +10,15 @@ using EvreTix.Components;
 using System.Web.SessionState;
 public partial class ckeditor_Upload : System.Web.UI.Page, IRequiresSessionState
 {
-    protected B_User badmin = new B_User();
-    protected B_Admin all = new B_Admin();
+    protected B_User buser = new B_User();
+    protected B_Admin badmin = new B_Admin();
     public string UploadPath = "";
     // Only these types are saved: a server page or script under the web root would run there.
     private static readonly string[] UploadFileExts = { "jpg", "jpeg", "png", "gif", "bmp", "txt", "pdf", "doc", "docx", "xls", "xlsx", "ppt", "pptx", "zip", "rar", "mp3", "mp4", "swf", "flv" };
     protected void Page_Load(object sender, EventArgs e)
     {
         
-        if (badmin.CheckLogin() || all.CheckLogin())
+        if (buser.CheckLogin() || badmin.CheckLogin())
        {
            System.IO.Stream stream = Request.Files["upload"].InputStream;
            long fileSize = stream.Length / 1024;
@@ -93,13 +93,13 @@ public partial class ckeditor_Upload : System.Web.UI.Page, IRequiresSessionState
        }
        else
        {
+           if (buser.CheckLogin() == false)
+           {
+               buser.CheckIsLogin();
+           }
            if (badmin.CheckLogin() == false)
            {
                badmin.CheckIsLogin();
-           }
-           if (all.CheckLogin() == false)
-           {
-               all.CheckIsLogin();
            }
        }
     }
