@@ -22,11 +22,11 @@ public partial class ckeditor_Upload : System.Web.UI.Page, IRequiresSessionState
        {
            System.IO.Stream stream = Request.Files["upload"].InputStream;
            long fileSize = stream.Length / 1024;
-           string fileName = Request.Files["upload"].FileName.ToString();
+           string fileName = Request.Files["upload"].FileName;
            if (fileName.IndexOf(".") > -1)
            {
                string[] strArrayName = fileName.Split('.');
-               string fileExt = strArrayName[strArrayName.Length - 1].ToString();
+               string fileExt = strArrayName[strArrayName.Length - 1];
                if (Array.IndexOf(UploadFileExts, fileExt.ToLower()) < 0) return;
                string strFileName = EvreTix.Common.DataSecurity.MakeFileRndName() + "." + fileExt;
                strFileName = strFileName.Replace("//", "/").Replace("\\/", "\\").Replace("/", "\\");
@@ -41,8 +41,7 @@ public partial class ckeditor_Upload : System.Web.UI.Page, IRequiresSessionState
                {
                    if (fileExt.ToLower() == "jpg" || fileExt.ToLower() == "png")
                    {
-                       string tempPath = "";
-                       tempPath = strSaveFolder.Replace("UserUpload", "WaterTemp");
+                       string tempPath = strSaveFolder.Replace("UserUpload", "WaterTemp");
                        string tempSaveFile = EvreTix.Common.FileSystemObject.CreateFileFolder(tempPath, System.Web.HttpContext.Current) + strFileName;
                        Request.Files["upload"].SaveAs(tempSaveFile);
 
